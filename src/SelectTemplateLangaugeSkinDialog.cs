@@ -8,6 +8,7 @@ using TELTATRO.CoreKit;
 using TELTATRO.AppKit;
 using TELTATRO.XmlKit;
 using TELTATRO.CatapultProjectKit;
+using S = TELTATRO.CatapultLanguageSkinKit.LanguageSkinStrings;
 
 namespace TELTATRO.CatapultLanguageSkinKit {
 	/// <summary>
