@@ -5,6 +5,7 @@ namespace TELTATRO.AppKit;
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using TELTATRO.CoreKit;
@@ -260,7 +261,6 @@ public class Dialog : Form
 
 	protected virtual void OnSelectedIndexChanged(Control c)
 	{
-		OnUpdateUI(c);
 	}
 
 	public void ClearList(DataGridView grid)
@@ -281,13 +281,8 @@ public class Dialog : Form
 
 	protected override void OnLoad(EventArgs e)
 	{
-		foreach (Control c in Controls)
-		{
-			if (c is Button)
-				c.Click += (sender, args) => OnControlClicked((Control)sender);
-			if (c is DataGridView grid)
-				grid.SelectionChanged += (sender, args) => OnSelectedIndexChanged((Control)sender);
-		}
+		foreach (Button button in Controls.OfType<Button>())
+			button.Click += (sender, args) => OnControlClicked(button);
 		InitLocalizedStrings();
 		OnDialogInit(e);
 		System.Windows.Forms.Application.Idle += OnIdle;

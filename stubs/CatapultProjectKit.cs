@@ -110,6 +110,11 @@ public class CatapultProject
 		get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Factory"); }
 	}
 
+	private static string FactorySkinPath(string languageCode)
+	{
+		return Path.Combine(FactoryFolder, "LanguageSkins", languageCode + CatapultLanguageSkinFile.Extension);
+	}
+
 	private static UrlList Files(string folder, string pattern)
 	{
 		UrlList list = new UrlList();
@@ -124,7 +129,7 @@ public class CatapultProject
 	/// </summary>
 	public static XmlStylesDocument GetDefaultStylesDefForType(string type, string languageCode, bool languageFile)
 	{
-		string path = languageFile ? Path.Combine(FactoryFolder, "LanguageSkins", languageCode + CatapultLanguageSkinFile.Extension) : Path.Combine(FactoryFolder, "StylesDefs", type + ".xml");
+		string path = languageFile ? FactorySkinPath(languageCode) : Path.Combine(FactoryFolder, "StylesDefs", type + ".xml");
 		if (!File.Exists(path))
 			return null;
 		XmlStylesDocument doc = new XmlStylesDocument();
@@ -147,7 +152,7 @@ public class CatapultProject
 		foreach (string code in File.ReadAllLines(Path.Combine(FactoryFolder, "Languages.txt")).Select(x => x.Trim()).Where(x => x.Length > 0))
 		{
 			IUrl custom = GetCustomLanguageSkinUrl(code + CatapultLanguageSkinFile.Extension);
-			list.Add(custom.DoesFileExist() ? (Url)custom : new Url(Path.Combine(FactoryFolder, "LanguageSkins", code + CatapultLanguageSkinFile.Extension)));
+			list.Add(custom.DoesFileExist() ? (Url)custom : new Url(FactorySkinPath(code)));
 		}
 		return list;
 	}

@@ -95,8 +95,6 @@ public class XmlStylesDocument
 			property?.ParentNode.RemoveChild(property);
 			return;
 		}
-		if (Styles == null)
-			XmlRoot.PrependChild(XmlDocument.CreateElement("Styles"));
 		XmlElement style = GetOrAdd(Styles, "Style", sel.Tag);
 		GetOrAdd(sel.Class == null ? style : GetOrAdd(style, "Class", sel.Class), "Property", name).InnerText = value;
 	}
