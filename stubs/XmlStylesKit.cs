@@ -50,7 +50,7 @@ public class XmlStylesDocument
 		get { return XmlDocument.DocumentElement; }
 	}
 
-	private XmlElement Styles
+	internal XmlElement Styles
 	{
 		get { return XmlRoot["Styles"]; }
 	}
@@ -60,7 +60,7 @@ public class XmlStylesDocument
 		XmlDocument.Load(url.ToFileSystemPath());
 	}
 
-	internal static XmlElement Child(XmlNode parent, string element, string name)
+	private static XmlElement Child(XmlNode parent, string element, string name)
 	{
 		return parent?.ChildNodes.OfType<XmlElement>().FirstOrDefault(x => x.Name == element && x.GetAttribute("Name") == name);
 	}
@@ -78,6 +78,14 @@ public class XmlStylesDocument
 		return sel.Class == null ? null : Child(Child(Styles, "Style", sel.Tag), "Class", sel.Class);
 	}
 
+	/// <summary>
+	/// The style, or the class, that a selector names.
+	/// </summary>
+	internal XmlNode LookupStyleOrClass(XmlStyleSelector sel)
+	{
+		return sel.Class == null ? LookupStyle(sel) : LookupStyleClass(sel);
+	}
+
 	public XmlNode LookupProperty(XmlNode node, string name)
 	{
 		return Child(node, "Property", name);
@@ -88,10 +96,9 @@ public class XmlStylesDocument
 	/// </summary>
 	public void SetProperty(XmlStyleSelector sel, string name, string value)
 	{
-		XmlNode parent = sel.Class == null ? LookupStyle(sel) : LookupStyleClass(sel);
 		if (value == null)
 		{
-			XmlNode property = LookupProperty(parent, name);
+			XmlNode property = LookupProperty(LookupStyleOrClass(sel), name);
 			property?.ParentNode.RemoveChild(property);
 			return;
 		}
@@ -139,7 +146,7 @@ public class XmlComputedStylesDocument
 
 	public List<string> CollectTags()
 	{
-		return Names(MasterDocument.XmlRoot["Styles"], "Style");
+		return Names(MasterDocument.Styles, "Style");
 	}
 
 	public List<string> CollectClasses(string tag)
@@ -149,14 +156,14 @@ public class XmlComputedStylesDocument
 
 	public void CollectProperties(XmlStyleSelector sel, StringList list, bool inherited)
 	{
-		list.AddRange(Names(sel.Class == null ? MasterDocument.LookupStyle(sel) : MasterDocument.LookupStyleClass(sel), "Property"));
+		list.AddRange(Names(MasterDocument.LookupStyleOrClass(sel), "Property"));
 	}
 
 	public string LookupString(XmlStyleSelector sel, string name)
 	{
 		foreach (XmlStylesDocument doc in _documents)
 		{
-			string value = doc.LookupProperty(sel.Class == null ? doc.LookupStyle(sel) : doc.LookupStyleClass(sel), name)?.InnerText;
+			string value = doc.LookupProperty(doc.LookupStyleOrClass(sel), name)?.InnerText;
 			if (!string.IsNullOrEmpty(value))
 				return value;
 		}
