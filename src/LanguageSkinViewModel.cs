@@ -97,8 +97,7 @@ public class LanguageSkinViewModel : ViewModelBase, ILanguageSkinViewModel
 	{
 		get
 		{
-			// The cache is decided by _html5TopEnabled, not _html5Enabled.
-			if (!_html5TopEnabled.HasValue)
+			if (!_html5Enabled.HasValue)
 				_html5Enabled = XmlNodeWrapper.GetAttributeBool(SkinDocument.XmlRoot, "html5Enabled", false);
 			return _html5Enabled.Value;
 		}
@@ -310,7 +309,7 @@ public class LanguageSkinViewModel : ViewModelBase, ILanguageSkinViewModel
 
 		// No toggles, but the skin's first element has content: it is treated as an older skin,
 		// and WebHelp and Feedback are switched on.
-		if ((HTML5Enabled == false) && (HTML5ComponentsEnabled == false) && (HTML5TopEnabled == false) && (WebHelpEnabled == false) && (SkinDocument.XmlRoot.FirstChild.HasChildNodes != false))
+		if ((HTML5Enabled == false) && (HTML5ComponentsEnabled == false) && (HTML5TopEnabled == false) && (WebHelpEnabled == false) && (SkinDocument.XmlRoot.FirstChild?.HasChildNodes == true))
 		{
 			// Upgrade from previous version; no toggles were there
 			WebHelpEnabled = true;
@@ -519,7 +518,13 @@ public class LanguageSkinViewModel : ViewModelBase, ILanguageSkinViewModel
 		if (result == DialogResult.Cancel)
 			return false;
 		if (result == DialogResult.Yes)
+		{
+			// Only the strings are replaced; the output-type toggles on the root stay.
+			XmlElement root = SkinDocument.XmlRoot;
 			CurrentComputedDocument = new XmlComputedStylesDocument();
+			foreach (XmlAttribute attribute in root.Attributes)
+				SkinDocument.XmlRoot.SetAttribute(attribute.Name, attribute.Value);
+		}
 		return true;
 	}
 }

@@ -192,6 +192,7 @@ namespace TELTATRO.CatapultLanguageSkinKit {
 					// The Path cell shares the name cell's style object, so both cells use the
 					// same font.
 					r.Cells["Path"].Style = nameCell.Style;
+					r.Cells["Path"].Value = u.ToFileSystemPath();
 				}
 				else if (custom && u.DoesFileExist()) {
 					nameCell.Style.Font = new Font(this.Font, FontStyle.Italic);

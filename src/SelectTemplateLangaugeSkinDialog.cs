@@ -90,7 +90,7 @@ namespace TELTATRO.CatapultLanguageSkinKit {
 			// Create new text column
 			DataGridViewTextBoxColumn columnName = new DataGridViewTextBoxColumn();
 			columnName.Name = "Language";
-			columnName.HeaderText = this.Text;
+			columnName.HeaderText = S.Get(11, "Language Skins");
 			columnName.AutoSizeMode = DataGridViewAutoSizeColumnMode.NotSet;
 			columnName.Resizable = DataGridViewTriState.False;
 			columnName.ReadOnly = true;
@@ -129,9 +129,7 @@ namespace TELTATRO.CatapultLanguageSkinKit {
 
 			mFileList.Sort();
 			foreach (Url u in mFileList) {
-				// The second cell starts empty, so the Path column stays blank for every row in
-				// this dialog.
-				DataGridViewRow r = AddRow(mCurrent, u.Name, "");
+				DataGridViewRow r = AddRow(mCurrent, u.Name, u.ToFileSystemPath());
 				r.Tag = u;
 
 				DataGridViewTextBoxCell nameCell = r.Cells[0] as DataGridViewTextBoxCell;

@@ -86,6 +86,8 @@ public class DialogTests : KitTest, IResponder
 			Assert.Equal(new object[] { "English (United States)", "French (France)", "German (Germany)", "Japanese (Japan)" }, Grid(d).Rows.Cast<DataGridViewRow>().Select(x => x.Cells[0].Value));
 			Assert.True(Grid(d).Rows[2].Cells[0].Style.Font.Bold);
 			Assert.Null(Grid(d).Rows[1].Cells[0].Style.Font);
+			Assert.Equal(new Url("app:Factory/LanguageSkins/de-de.langskin").ToFileSystemPath(), Grid(d).Rows[2].Cells["Path"].Value);
+			Assert.Equal("", Grid(d).Rows[1].Cells["Path"].Value);
 			Select(d, 2);
 			Assert.False(Button(d, "mRemove").Enabled);
 			Button(d, "mOpen").PerformClick();

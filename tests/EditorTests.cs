@@ -141,6 +141,10 @@ public class EditorTests : KitTest
 		Assert.False(editor.ViewModel.FeedbackEnabled);
 		Assert.Equal("fr-fr", saved.GetAttribute("xml:lang"));
 		Assert.Equal("HTML5 Components", Entry(editor, "Published", "BackLabel").Title);
+
+		IUrl bare = WriteFile("Project/Bare.langskin", "<Stylesheet />");
+		Open(bare);
+		Assert.Equal("true", Load(bare).GetAttribute("html5TopEnabled"));
 	}
 
 	[Fact]
@@ -170,6 +174,7 @@ public class EditorTests : KitTest
 
 		Assert.Equal(language, editor.ViewModel.Language.Code);
 		Assert.Equal(value, Entry(editor, "Toolbar", "SearchLabel").Value);
+		Assert.Equal("true", editor.ViewModel.SkinDocument.XmlRoot.GetAttribute("html5Enabled"));
 	}
 
 	[Fact]
