@@ -157,8 +157,7 @@ public class LanguageSkinViewModel : ViewModelBase, ILanguageSkinViewModel
 				_html5ComponentsEnabled = value;
 				if (x == false)
 				{
-					KeyValuePair<string, string[]> components = HTML5ComponentsNameDefKvp;
-					foreach (string defValue in components.Value)
+					foreach (string defValue in HTML5ComponentsNameDefKvp.Value)
 					{
 						// Each component definition is removed under the shared components title.
 						RemoveSkinEntriesForTarget(new KeyValuePair<string, string>(HTML5ComponentsNameDefKvp.Key, defValue));
@@ -362,8 +361,7 @@ public class LanguageSkinViewModel : ViewModelBase, ILanguageSkinViewModel
 
 		if (HTML5ComponentsEnabled)
 		{
-			KeyValuePair<string, string[]> components = HTML5ComponentsNameDefKvp;
-			foreach (string defValue in components.Value)
+			foreach (string defValue in HTML5ComponentsNameDefKvp.Value)
 			{
 				LoadSkinDefaults(CatapultProject.GetDefaultStylesDefForType(defValue, Language.Code, false), CatapultProject.GetDefaultStylesDefForType(defValue, Language.Code, true), HTML5ComponentsNameDefKvp.Key);
 			}
@@ -408,24 +406,22 @@ public class LanguageSkinViewModel : ViewModelBase, ILanguageSkinViewModel
 	{
 		// Layers the defaults, then the skin, then the language file; which of them overrides
 		// which depends on XmlComputedStylesDocument.
-		var tempComp = new XmlComputedStylesDocument(defaultFile, SkinDocument, languageFile);
-
-		LoadComputedStyles(tempComp, title);
+		LoadComputedStyles(new XmlComputedStylesDocument(defaultFile, SkinDocument, languageFile), title);
 	}
 
-	private void LoadComputedStyles(XmlComputedStylesDocument tempComp, string title)
+	private void LoadComputedStyles(XmlComputedStylesDocument comp, string title)
 	{
-		List<string> tags = tempComp.CollectTags();
+		List<string> tags = comp.CollectTags();
 
 		foreach (string item in tags)
 		{
 			XmlStyleSelector sel = new XmlStyleSelector(item, null);
-			GetSelectorValue(sel, tempComp, title);
+			GetSelectorValue(sel, comp, title);
 
-			foreach (string value in tempComp.CollectClasses(item))
+			foreach (string value in comp.CollectClasses(item))
 			{
 				XmlStyleSelector selClass = new XmlStyleSelector(item, value);
-				GetSelectorValue(selClass, tempComp, title);
+				GetSelectorValue(selClass, comp, title);
 			}
 		}
 	}
