@@ -131,9 +131,8 @@ public class CatapultLanguageSkinEditor : Editor
 		base.OnOpened();
 
 		// Select the correct entry if the coming from the find results
-		if (CurrentUrl != null && CurrentUrl.Tag is FindSelection)
+		if (CurrentUrl != null && CurrentUrl.Tag is FindSelection selection)
 		{
-			FindSelection selection = CurrentUrl.Tag as FindSelection;
 			XmlNodePath xnp = new XmlNodePath();
 			// The path always starts at child 1, and the last step of FromPath is dropped, so the
 			// lookup finds the parent of the matched node. A FromPath of [0, 1, 3, 0] gives the
@@ -176,9 +175,8 @@ public class CatapultLanguageSkinEditor : Editor
 		base.OnReopened(url);
 
 		// Select the correct entry if the coming from the find results
-		if (CurrentUrl != null && url.Tag is FindSelection)
+		if (CurrentUrl != null && url.Tag is FindSelection selection)
 		{
-			FindSelection selection = url.Tag as FindSelection;
 			XmlNodePath xnp = new XmlNodePath();
 			xnp.Push(1);
 

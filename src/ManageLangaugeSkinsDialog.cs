@@ -181,7 +181,7 @@ namespace TELTATRO.CatapultLanguageSkinKit {
 				DataGridViewRow r = AddRow(mCurrent, u.Name, "");
 				r.Tag = u;
 
-				DataGridViewTextBoxCell nameCell = r.Cells[0] as DataGridViewTextBoxCell;
+				DataGridViewCell nameCell = r.Cells[0];
 				nameCell.Value = u.Title;
 
 				bool custom = CatapultProject.IsCustomLanguageSkin(u);

@@ -34,7 +34,7 @@ namespace TELTATRO.CatapultLanguageSkinKit {
 		public TELTATRO.CoreKit.IUrl SelectedUrl {
 			get {
 				foreach (DataGridViewRow r in mCurrent.SelectedRows) {
-					if (r.Tag is TELTATRO.CoreKit.IUrl) return (TELTATRO.CoreKit.IUrl)r.Tag;
+					if (r.Tag is TELTATRO.CoreKit.IUrl url) return url;
 				}
 
 				return null;
@@ -132,7 +132,7 @@ namespace TELTATRO.CatapultLanguageSkinKit {
 				DataGridViewRow r = AddRow(mCurrent, u.Name, u.ToFileSystemPath());
 				r.Tag = u;
 
-				DataGridViewTextBoxCell nameCell = r.Cells[0] as DataGridViewTextBoxCell;
+				DataGridViewCell nameCell = r.Cells[0];
 				// The name cell shows the full language name looked up from the file name, not the
 				// URL name passed to AddRow.
 				nameCell.Value = XmlLanguageManager.Shared.GetFullName(u.GetFileName());
